@@ -31,6 +31,11 @@ namespace WeltaTec
         public string rsprice = "";
         public string rsrate = "";
 
+        /// <summary>
+        /// Set by the Canvas selection frame while this row is its target.
+        /// </summary>
+        public bool IsDesignerSelected { get; set; }
+
         public gpitem()
         {
             this.InitializeComponent();
@@ -149,7 +154,7 @@ namespace WeltaTec
                 this.label6.Text = p;
                 this.label7.Text = zfp;
                 Color black = Color.Black;
-                if (this.label7.Text.Contains("%"))
+                if (this.label7.Text.Contains("-"))
                 {
                     black = Color.Green;
                 }
