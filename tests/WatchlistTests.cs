@@ -116,7 +116,9 @@ namespace WeltaTec.Tests
         [Fact]
         public void ChangeIconKeepsTheConfirmedPictureOnly()
         {
-            string[] files = Directory.GetFiles(AppPaths.StartupPath + StringTable.Get(1078)).Select(Path.GetFileName).ToArray();
+            string folder = AppPaths.StartupPath + StringTable.Get(1078);
+            string[] files = Directory.GetFiles(folder, "*.png").Select(Path.GetFileName).ToArray();
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a picture");
             using (changeIcon dialog = new changeIcon())
             {
                 dialog.Show();
@@ -135,6 +137,7 @@ namespace WeltaTec.Tests
                 ((Button)dialog.Controls[StringTable.Get(683)]).PerformClick();
                 Assert.Equal("", dialog.selpicname);
             }
+            File.Delete(Path.Combine(folder, "notes.txt"));
         }
     }
 }

@@ -32,7 +32,10 @@ namespace WeltaTec
 
         private void Control_HandleDestroyed(object sender, EventArgs e)
         {
-            this._Designer.TargetControl = null;
+            if (sender == this._Designer.TargetControl)
+            {
+                this._Designer.TargetControl = null;
+            }
         }
 
         private void Control_LocationChanged(object sender, EventArgs e)

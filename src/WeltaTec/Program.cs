@@ -37,11 +37,17 @@ namespace WeltaTec
             icon.Cursor = Cursors.Hand;
             icon.Click += delegate
             {
-                changeIcon dialog = new changeIcon();
-                dialog.ShowDialog(form);
-                if (dialog.selpicname != "")
+                using (changeIcon dialog = new changeIcon())
                 {
-                    icon.Image = Image.FromFile(Path.Combine(AppPaths.StartupPath + StringTable.Get(1078), dialog.selpicname));
+                    dialog.ShowDialog(form);
+                    if (dialog.selpicname != "")
+                    {
+                        if (icon.Image != null)
+                        {
+                            icon.Image.Dispose();
+                        }
+                        icon.Image = Image.FromFile(Path.Combine(AppPaths.StartupPath + StringTable.Get(1078), dialog.selpicname));
+                    }
                 }
             };
             form.Controls.Add(icon);

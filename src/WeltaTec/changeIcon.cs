@@ -32,6 +32,10 @@ namespace WeltaTec
         {
             if (disposing)
             {
+                foreach (Control TempP in this.flowLayoutPanel1.Controls)
+                {
+                    ((PictureBox)TempP).Image.Dispose();
+                }
                 if (components != null)
                 {
                     components.Dispose();
@@ -94,8 +98,7 @@ namespace WeltaTec
         }
 
         /// <summary>
-        /// Every file in the folder is loaded as an image, so a non-image file makes Image.FromFile
-        /// throw and stops the loading loop.
+        /// Every file in the folder is loaded as an image; a file that is not one is skipped.
         /// </summary>
         private void changeIcon_Load(object sender, EventArgs e)
         {
@@ -105,7 +108,14 @@ namespace WeltaTec
             foreach (FileInfo NextFile in fileArray)  //遍历文件
             {
                 PictureBox TempP = new PictureBox();
-                TempP.Image = Image.FromFile(NextFile.FullName);
+                try
+                {
+                    TempP.Image = Image.FromFile(NextFile.FullName);
+                }
+                catch (OutOfMemoryException)
+                {
+                    continue;
+                }
                 TempP.SizeMode = PictureBoxSizeMode.Zoom;  //可使其自动缩应或拉伸背景图片
                 TempP.Width = 30;
                 TempP.Height = 30;

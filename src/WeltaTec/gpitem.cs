@@ -124,12 +124,13 @@ namespace WeltaTec
 
         private void label3_Click(object sender, EventArgs e)
         {
-            // Codes containing "AU" or "HK" switch the prefix permanently for this row.
+            // Codes containing "AU" or "HK" switch this row to the page address permanently; a row
+            // with a page address opens it followed by the code, the others open their profile.
             if (this.label2.Text.Contains("AU") || this.label2.Text.Contains("HK"))
             {
                 this.page = "http://xueqiu.com/S/";
             }
-            Process.Start("http://finance.sina.com.cn/money/globalindex/globaldetail/" + this.page + this.label2.Text + "/profile.shtml");
+            Process.Start((this.page != "") ? (this.page + this.label2.Text) : ("http://finance.sina.com.cn/money/globalindex/globaldetail/" + this.label2.Text + "/profile.shtml"));
         }
 
         public void SetValues(string gpn, string p, string zfp)
