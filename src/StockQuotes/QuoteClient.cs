@@ -54,7 +54,7 @@ namespace StockQuotes
                 this._id = this._id.Trim(' ');
                 try
                 {
-                    this.test();
+                    this.getQuote();
                 }
                 catch (Exception ex)
                 {
@@ -68,7 +68,7 @@ namespace StockQuotes
         /// hours one special id or a three-character prefix goes to getData1, and the rest split
         /// between the two at random.
         /// </summary>
-        private void test()
+        private void getQuote()
         {
             DateTime now = DateTime.Now;
             if (now.Hour == 9 && now.Minute < 30 || now.Hour == 14 && now.Minute > 55 || (now.Hour >= 15 || now.Hour < 9))
@@ -94,28 +94,24 @@ namespace StockQuotes
                     market = StringTable.Get(4292);
                 // The random number makes each request URL differ, so cached replies are not
                 // reused.
-                string gentguid = StringTable.Get(6003) + this.r.Next(100000000, 999999999).ToString() + StringTable.Get(6050) + market + this._id;
-                string rawHtml = this.getRawHtml(gentguid, this._id, this._market, Encoding.GetEncoding(StringTable.Get(6063)), StringTable.Get(6070));
+                string url = StringTable.Get(6003) + this.r.Next(100000000, 999999999).ToString() + StringTable.Get(6050) + market + this._id;
+                string rawHtml = this.getRawHtml(url, this._id, this._market, Encoding.GetEncoding(StringTable.Get(6063)), StringTable.Get(6070));
                 if (!(rawHtml == StringTable.Get(6079)) && !(rawHtml == ""))
                 {
-                    string str1 = rawHtml.Split(',')[3];
-                    string str2 = Math.Round(Convert.ToDouble(str1), 2).ToString();
+                    string price = rawHtml.Split(',')[3];
+                    string roundedPrice = Math.Round(Convert.ToDouble(price), 2).ToString();
                     // Change is (price - reference) * 100 / reference, rounded to 2 places; price
                     // 10.50 on reference 10.00 gives 5. A zero reference yields infinity or NaN
                     // rather than an exception.
-                    double num2 = Math.Round((Convert.ToDouble(str1) - Convert.ToDouble(rawHtml.Split(',')[2])) * 100.0/Convert.ToDouble(rawHtml.Split(',')[2]), 2);
-                    string str3 = num2.ToString();
-                    string str4 = Convert.ToDouble(str3).ToString(StringTable.Get(4043));
-                    // Both branches append the same suffix, so the 100 test has no effect.
-                    string num3 = num2 < 100.0 ? str4 + StringTable.Get(4063) : str4 + StringTable.Get(4063);
-                    string str5 = Convert.ToDouble(str2).ToString(StringTable.Get(4043));
-                    string[] strArray = rawHtml.Split(',')[0].Split('"');
-                    string num4 = strArray[1];
+                    double change = Math.Round((Convert.ToDouble(price) - Convert.ToDouble(rawHtml.Split(',')[2])) * 100.0/Convert.ToDouble(rawHtml.Split(',')[2]), 2);
+                    string changeText = Convert.ToDouble(change.ToString()).ToString(StringTable.Get(4043)) + StringTable.Get(4063);
+                    string priceText = Convert.ToDouble(roundedPrice).ToString(StringTable.Get(4043));
+                    string name = rawHtml.Split(',')[0].Split('"')[1];
                     // A zero price replaces the change text with a fixed value instead of a
                     // computed one.
-                    if (Convert.ToDouble(str5) == 0.0)
-                        num3 = StringTable.Get(4040);
-                    this.QuoteReceived(num4, str5, num3);
+                    if (Convert.ToDouble(priceText) == 0.0)
+                        changeText = StringTable.Get(4040);
+                    this.QuoteReceived(name, priceText, changeText);
                 }
             }
             catch (Exception ex)
@@ -141,23 +137,20 @@ namespace StockQuotes
                     market = StringTable.Get(4292);
                 }
                 // Next(0, 1) always returns 0, so this suffix never varies.
-                string gentguid = StringTable.Get(6131) + market + this._id + StringTable.Get(6184) + this.r.Next(0, 1).ToString();
+                string url = StringTable.Get(6131) + market + this._id + StringTable.Get(6184) + this.r.Next(0, 1).ToString();
 
-                string rawHtml = this.getRawHtml(gentguid, this._id, this._market, Encoding.GetEncoding(StringTable.Get(6063)), StringTable.Get(6191));
+                string rawHtml = this.getRawHtml(url, this._id, this._market, Encoding.GetEncoding(StringTable.Get(6063)), StringTable.Get(6191));
 
                 if (rawHtml == StringTable.Get(6196) || rawHtml == "")
                     return;
                 string[] strArray = rawHtml.Split('~');
-                string str2 = Math.Round(Convert.ToDouble(strArray[3]), 2).ToString();
-                double num1 = Math.Round((Convert.ToDouble(strArray[3]) - Convert.ToDouble(strArray[4])) * 100.0 / Convert.ToDouble(strArray[4]), 2);
-                string str4 = num1.ToString();
-                string num2 = Convert.ToDouble(str4).ToString(StringTable.Get(4043));
-                string num3 = num1 < 100.0 ? num2 + StringTable.Get(4063) : num2 + StringTable.Get(4063);
-                string str5 = Convert.ToDouble(str2).ToString(StringTable.Get(4043));
-                string num4 = strArray[1];
-                if (Convert.ToDouble(str5) == 0.0)
-                    num3 = StringTable.Get(4040);
-                this.QuoteReceived(num4, str5, num3);
+                string roundedPrice = Math.Round(Convert.ToDouble(strArray[3]), 2).ToString();
+                double change = Math.Round((Convert.ToDouble(strArray[3]) - Convert.ToDouble(strArray[4])) * 100.0 / Convert.ToDouble(strArray[4]), 2);
+                string changeText = Convert.ToDouble(change.ToString()).ToString(StringTable.Get(4043)) + StringTable.Get(4063);
+                string priceText = Convert.ToDouble(roundedPrice).ToString(StringTable.Get(4043));
+                if (Convert.ToDouble(priceText) == 0.0)
+                    changeText = StringTable.Get(4040);
+                this.QuoteReceived(strArray[1], priceText, changeText);
             }
             catch (Exception ex)
             {
@@ -169,12 +162,12 @@ namespace StockQuotes
         /// Returns the body with some fixed substrings removed, or an empty string on any network
         /// or read failure; callers treat empty as no data.
         /// </summary>
-        private string getRawHtml(string gentguid, string id, string market, Encoding myEncoding, string referer)
+        private string getRawHtml(string url, string id, string market, Encoding myEncoding, string referer)
         {
             try
             {
                 ServicePointManager.DefaultConnectionLimit = 200;
-                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(gentguid);
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.KeepAlive = true;
                 httpWebRequest.AllowAutoRedirect = true;
                 httpWebRequest.Timeout = 600000;
