@@ -66,15 +66,13 @@ namespace WeltaTec
         {
             // A new client is created on every refresh, and its RefreshQuote runs on a fresh
             // thread. The timer is started after that thread is launched.
-            QuoteClient data = new QuoteClient(this.label2.Text);
-            data.QuoteReceived -= new QuoteClient.QuoteHandler(this.gget);
-            data.QuoteReceived += new QuoteClient.QuoteHandler(this.gget);
-            ThreadStart start = new ThreadStart(data.RefreshQuote);
-            new Thread(start).Start();
+            QuoteClient client = new QuoteClient(this.label2.Text);
+            client.QuoteReceived += new QuoteClient.QuoteHandler(this.client_QuoteReceived);
+            new Thread(new ThreadStart(client.RefreshQuote)).Start();
             this.timer1.Start();
         }
 
-        private void gget(string g, string p, string z)
+        private void client_QuoteReceived(string g, string p, string z)
         {
             // The quote callback arrives on the worker thread, so it is marshalled to the UI
             // thread. Invoke blocks that worker until SetValues has run.
@@ -109,20 +107,20 @@ namespace WeltaTec
 
         private void label1_Click(object sender, EventArgs e)
         {
-            GateLock _x = new GateLock();
+            GateLock gateLock = new GateLock();
             // Single quotes are doubled so a code containing one stays inside the SQL string
             // literal.
-            _x.set("delete from gp where gpcode='" + this.label2.Text.Replace("'", "''") + "'");
+            gateLock.set("delete from gp where gpcode='" + this.label2.Text.Replace("'", "''") + "'");
             base.Visible = false;
             this.itemdel(this);
         }
 
         private void label2_Click(object sender, EventArgs e)
         {
-            this.label3_Click(null, null);
+            this.label5_Click(null, null);
         }
 
-        private void label3_Click(object sender, EventArgs e)
+        private void label5_Click(object sender, EventArgs e)
         {
             // Codes containing "AU" or "HK" switch this row to the page address permanently; a row
             // with a page address opens it followed by the code, the others open their profile.
@@ -154,28 +152,28 @@ namespace WeltaTec
             {
                 this.label6.Text = p;
                 this.label7.Text = zfp;
-                Color black = Color.Black;
+                Color color = Color.Black;
                 if (this.label7.Text.Contains("-"))
                 {
-                    black = Color.Green;
+                    color = Color.Green;
                 }
                 else
                 {
                     if (!this.label7.Text.Contains("-"))
                     {
-                        black = Color.Red;
+                        color = Color.Red;
                     }
                     if (this.label7.Text.Contains("+"))
                     {
-                        black = Color.Red;
+                        color = Color.Red;
                     }
                     if (Convert.ToDouble(this.label7.Text.Replace("%", "")) == 0.0)
                     {
-                        black = Color.Black;
+                        color = Color.Black;
                     }
                 }
-                this.label7.ForeColor = black;
-                this.label6.ForeColor = black;
+                this.label7.ForeColor = color;
+                this.label6.ForeColor = color;
             }
         }
 
@@ -183,10 +181,10 @@ namespace WeltaTec
         {
             // The next wait is 2500–3999 ms. Before 9:00, from 15:00, and during the 12 o'clock
             // hour, it is 5000–9999 ms instead.
-            this.timer1.Interval = this.rand.Next(0x9c4, 0xfa0);
+            this.timer1.Interval = this.rand.Next(2500, 4000);
             if (((DateTime.Now.Hour >= 15) || (DateTime.Now.Hour < 9)) || (DateTime.Now.Hour == 12))
             {
-                this.timer1.Interval = this.rand.Next(0x1388, 0x2710);
+                this.timer1.Interval = this.rand.Next(5000, 10000);
             }
             // The timer is stopped here; start() restarts it, so each new interval counts from
             // this tick.
@@ -194,7 +192,7 @@ namespace WeltaTec
             this.start();
         }
 
-        private void gpitem_Move(object sender, EventArgs e)
+        private void gpitem_MouseEnter(object sender, EventArgs e)
         {
             this.BackColor = Color.AliceBlue;
         }
@@ -232,7 +230,7 @@ namespace WeltaTec
             this.label2.TabIndex = 0;
             this.label2.Text = "label2";
             this.label2.Click += new EventHandler(this.label2_Click);
-            this.label2.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.label2.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.label2.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.label5.AutoSize = true;
             this.label5.Cursor = Cursors.Hand;
@@ -242,8 +240,8 @@ namespace WeltaTec
             this.label5.Size = new Size(11, 12);
             this.label5.TabIndex = 1;
             this.label5.Text = "%";
-            this.label5.Click += new EventHandler(this.label3_Click);
-            this.label5.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.label5.Click += new EventHandler(this.label5_Click);
+            this.label5.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.label5.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.label6.AutoSize = true;
             this.label6.Location = new Point(104, 5);
@@ -252,7 +250,7 @@ namespace WeltaTec
             this.label6.Size = new Size(11, 12);
             this.label6.TabIndex = 2;
             this.label6.Text = "%";
-            this.label6.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.label6.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.label6.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.label7.AutoSize = true;
             this.label7.Location = new Point(158, 5);
@@ -261,7 +259,7 @@ namespace WeltaTec
             this.label7.Size = new Size(11, 12);
             this.label7.TabIndex = 3;
             this.label7.Text = "%";
-            this.label7.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.label7.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.label7.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.label1.AutoSize = true;
             this.label1.Location = new Point(209, 5);
@@ -271,7 +269,7 @@ namespace WeltaTec
             this.label1.TabStop = true;
             this.label1.Text = "删除";
             this.label1.Click += new EventHandler(this.label1_Click);
-            this.label1.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.label1.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.label1.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.timer1.Tick += new EventHandler(this.timer1_Tick);
             this.AutoScaleDimensions = new SizeF(6f, 12f);
@@ -285,7 +283,7 @@ namespace WeltaTec
             this.Name = "gpitem";
             this.Size = new Size(240, 24);
             this.Load += new EventHandler(this.gpitem_Load);
-            this.MouseEnter += new EventHandler(this.gpitem_Move);
+            this.MouseEnter += new EventHandler(this.gpitem_MouseEnter);
             this.MouseLeave += new EventHandler(this.gpitem_MouseLeave);
             this.ResumeLayout(false);
             this.PerformLayout();
