@@ -27,7 +27,7 @@ namespace WeltaTec
             this._Designer.Visible = false;
             // The overlay is itself a child, but OnControlAdded skips it, so it never gets drag
             // handlers.
-            base.Controls.Add((Control)this._Designer);
+            base.Controls.Add(this._Designer);
         }
 
         private void Control_HandleDestroyed(object sender, EventArgs e)

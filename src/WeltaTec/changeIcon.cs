@@ -32,9 +32,9 @@ namespace WeltaTec
         {
             if (disposing)
             {
-                foreach (Control TempP in this.flowLayoutPanel1.Controls)
+                foreach (PictureBox TempP in this.flowLayoutPanel1.Controls)
                 {
-                    ((PictureBox)TempP).Image.Dispose();
+                    TempP.Image.Dispose();
                 }
                 if (components != null)
                 {
